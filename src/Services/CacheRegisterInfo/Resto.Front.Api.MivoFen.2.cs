@@ -11,6 +11,6 @@ namespace Resto.Front.Api.MivoFen.Services.CacheRegisterInfo
     {
         ChequeRequestFactory.GarsaDexPaymentType GetPaymentTypeInfo(IPaymentType paymentType);
         ChequeRequestFactory.GarsaDexPaymentType GetPaymentTypeInfo(ChequeRequestFactory.ChequePaymentMapper paymentType);
-        (string, decimal) GetTaxInfo(IProduct product);
+        (string TaxName, decimal TaxPercent) GetTaxInfo(IProduct product);
     }
 }
