@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Devices;
 using Resto.Front.Api.MivoFen.Services;
 using Resto.Front.Api.MivoFen.Services.CacheRegisterInfo;
 using Resto.Front.Api.MivoFen.Services.CashRegisterData;
 using Resto.Front.Api.MivoFen.Services.ChequeRequestFactory;
+using Resto.Front.Api.MivoFen.Services.ChequeRequestFactory.ItemFactory;
 using Resto.Front.Api.MivoFen.Services.GuestInfo;
 using Resto.Front.Api.MivoFen.Services.Print;
 using Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi;
@@ -63,6 +66,12 @@ internal class DIContainer : IDisposable
         services.AddSingleton<IStatusManagerFactory, StatusManagerFactory>();
         services.AddSingleton<IPayInOutStatusCheck, PayInOutStatusCheck>();
         services.AddSingleton<ILayoutSelector, LayoutSelector>();
+        services.AddSingleton<IItemLineFactory, ItemLineFactory>();
+        services.AddSingleton<IItemBuilder, ItemBuilder>();
+        services.AddSingleton<IItemFactory<IOrderProductItem>, OrderProductPositionFactory>();
+        services.AddSingleton<IItemFactory<IOrderCompoundItem>, CompoundPositionFactory>();
+        services.AddSingleton<IItemFactory<IOrderServiceItem>, ServicePositionFactory>();
+        services.AddSingleton<IItemFactory<IEnumerable<IOrderModifierItem>>, ModifierPositionFactory>();
 
         // Registers VGEfiscalApi as a typed client, so each resolve gets an HttpClient from the
         // shared factory.

@@ -15,7 +15,7 @@ namespace Resto.Front.Api.MivoFen.Services.Print
     /// Holds the payment screen toggle that picks between slip and full invoice printing and pushes
     /// the matching printer settings.
     /// </summary>
-    class LayoutSelector : ILayoutSelector
+    class LayoutSelector : ILayoutSelector, IDisposable
     {
         private readonly CompositeDisposable _subscriptions = new CompositeDisposable();
         private Guid _buttonId;
