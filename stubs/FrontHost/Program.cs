@@ -19,7 +19,8 @@ namespace FrontHost
   refund ORDER [past] [ITEM ...]            whole order, or only its root items ITEM (1-based);
                                             past: the order is found through the past-order id
   pay-in SUM | pay-out SUM
-  buttons | press CAPTION [ORDER]           CAPTION in quotes when it has spaces
+  buttons | press SCREEN CAPTION [ORDER]    SCREEN: payment, delivery, closed or menu;
+                                            CAPTION in quotes when it has spaces
   payment-screen ORDER | delivery-screen ORDER
   set SETTING VALUE | culture NAME|default | quit";
 
@@ -111,7 +112,10 @@ namespace FrontHost
                 case "pay-in": return register.DoPayIn(new PayInTask { Sum = Sum(w[1]) }, cashier, front.ViewManager);
                 case "pay-out": return register.DoPayOut(new PayOutTask { Sum = Sum(w[1]) }, cashier, front.ViewManager);
                 case "buttons": return front.Operations.Buttons.Select(b => b.ToString()).ToList();
-                case "press": front.Press(w[1], w.Length > 2 ? Order(2) : null); return null;
+                case "press":
+                    var screens = new[] { "payment", "delivery", "closed", "menu" };
+                    front.Press(w[2], w.Length > 3 ? Order(3) : null, (Screen)Array.IndexOf(screens, w[1]));
+                    return null;
                 case "payment-screen": front.ShowPaymentScreen(Order(1)); return null;
                 case "delivery-screen": front.ShowDeliveryOrderEditScreen((DeliveryOrder)Order(1)); return null;
                 case "set": front.ChangeSetting(w[1], w[2]); return register.GetDeviceInfo().State.ToString();

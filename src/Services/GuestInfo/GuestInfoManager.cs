@@ -83,7 +83,7 @@ class GuestInfoManager : IGuestInfoManager
     {
         // Check whether the order has been paid by credit payment with a counteragent.
         var orderWithCounteragent = PluginContext.Operations.TryGetOrderById(task.OrderId)
-                                                 .Payments.FirstOrDefault(p =>
+                                                 ?.Payments.FirstOrDefault(p =>
                                                      p.AdditionalData is CreditPaymentItemAdditionalData);
 
         // Get the counteragent's data when order payed with credit payment.
