@@ -55,7 +55,8 @@ namespace FrontHost
         /// <summary>Loads the plug-in assembly from this program's folder and constructs its plug-in class.</summary>
         public IFrontPlugin LoadPlugin()
         {
-            var assembly = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resto.Front.Api.MivoFen.dll"));
+            var folder = Path.GetDirectoryName(typeof(Front).Assembly.Location);
+            var assembly = Assembly.LoadFrom(Path.Combine(folder, "Resto.Front.Api.MivoFen.dll"));
             var type = assembly.GetTypes().Single(t => typeof(IFrontPlugin).IsAssignableFrom(t) && !t.IsAbstract);
             return Plugin = (IFrontPlugin)Activator.CreateInstance(type);
         }
