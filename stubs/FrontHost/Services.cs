@@ -176,36 +176,40 @@ namespace FrontHost
 
         public void Print(IPrinterRef printer, Document document, bool synchronously) => _front.Out.WriteLine("[report printer] " + document.Markup);
 
-        private (Guid, IDisposable) AddButton(Screen screen, string caption, bool isChecked, Action<Order> press)
+        private (Button, IDisposable) AddButton(Screen screen, string caption, bool isChecked)
         {
-            var button = new Button { Screen = screen, Caption = caption, IsChecked = isChecked, Press = press };
-            return (button.Id, Keep(Buttons, button));
+            var button = new Button { Screen = screen, Caption = caption, IsChecked = isChecked };
+            return (button, Keep(Buttons, button));
         }
 
-        public IDisposable AddButtonToPluginsMenu(string caption, Action<(IViewManager, IReceiptPrinter)> callback) =>
-            AddButton(Screen.PluginsMenu, caption, false, _ => callback((_front.ViewManager, new ConsolePrinter()))).Item2;
+        public IDisposable AddButtonToPluginsMenu(string caption, Action<(IViewManager, IReceiptPrinter)> callback)
+        {
+            var (button, added) = AddButton(Screen.PluginsMenu, caption, false);
+            button.Press = _ => callback((_front.ViewManager, new ConsolePrinter()));
+            return added;
+        }
 
-        public IDisposable AddButtonToClosedOrderScreen(string caption, Action<(IViewManager, IOrder, ICashRegisterInfo)> callback) =>
-            AddButton(Screen.ClosedOrderScreen, caption, false, order => callback((_front.ViewManager, order, GetCashRegisterInfoById(_front.DeviceId)))).Item2;
+        public IDisposable AddButtonToClosedOrderScreen(string caption, Action<(IViewManager, IOrder, ICashRegisterInfo)> callback)
+        {
+            var (button, added) = AddButton(Screen.ClosedOrderScreen, caption, false);
+            button.Press = order => callback((_front.ViewManager, order, GetCashRegisterInfoById(_front.DeviceId)));
+            return added;
+        }
 
         public (Guid, IDisposable) AddButtonToPaymentScreen(string caption, bool isChecked, bool isEnabled,
             Action<(IOrder, IOperationService, IViewManager, (Guid, string, bool, string))> callback, string iconGeometry = null)
         {
-            Button button = null;
-            var added = AddButton(Screen.PaymentScreen, caption, isChecked,
-                order => callback((order, this, _front.ViewManager, (button.Id, button.Caption, button.IsChecked, iconGeometry))));
-            button = Buttons.Last();
-            return added;
+            var (button, added) = AddButton(Screen.PaymentScreen, caption, isChecked);
+            button.Press = order => callback((order, this, _front.ViewManager, (button.Id, button.Caption, button.IsChecked, iconGeometry)));
+            return (button.Id, added);
         }
 
         public (Guid, IDisposable) AddButtonToDeliveryOrderEditScreen(string caption, bool isChecked, bool isEnabled,
             Action<(IDeliveryOrder, IOperationService, IViewManager, (Guid, string, bool, string))> callback, string iconGeometry = null)
         {
-            Button button = null;
-            var added = AddButton(Screen.DeliveryOrderEditScreen, caption, isChecked,
-                order => callback(((DeliveryOrder)order, this, _front.ViewManager, (button.Id, button.Caption, button.IsChecked, iconGeometry))));
-            button = Buttons.Last();
-            return added;
+            var (button, added) = AddButton(Screen.DeliveryOrderEditScreen, caption, isChecked);
+            button.Press = order => callback(((DeliveryOrder)order, this, _front.ViewManager, (button.Id, button.Caption, button.IsChecked, iconGeometry)));
+            return (button.Id, added);
         }
 
         public void UpdatePaymentScreenButtonState(Guid buttonId, string caption, bool? isChecked) => UpdateButton(buttonId, caption, isChecked);
