@@ -110,7 +110,7 @@ namespace FrontHost
         public CashRegisterResult DoCheque(Order order, bool isRefund, IEnumerable<(string Type, decimal Sum)> payments,
             IEnumerable<int> rootItems = null, bool pastOrder = false)
         {
-            var lines = order.Lines.Where(l => rootItems == null || rootItems.Contains(l.Root + 1)).Select(l => l.Line).ToList();
+            var lines = order.LinesOf(rootItems);
             var paid = payments.Select(p => (Type: PaymentTypeByName(p.Type), p.Sum)).ToList();
             var task = new ChequeTask
             {

@@ -176,6 +176,10 @@ namespace FrontHost
         public List<(int Root, OrderLine Line)> Lines { get; } = new List<(int, OrderLine)>();
         public decimal ResultSum => Lines.Sum(l => l.Line.ResultSum);
 
+        /// <summary>The priced lines of the given root items (1-based), or of all when null.</summary>
+        public List<OrderLine> LinesOf(IEnumerable<int> rootItems) =>
+            Lines.Where(l => rootItems == null || rootItems.Contains(l.Root + 1)).Select(l => l.Line).ToList();
+
         IEnumerable<IOrderRootItem> IOrder.Items => _items;
         IEnumerable<IDiscountItem> IOrder.AppliedDiscounts => Discount == null ? new IDiscountItem[0] : new IDiscountItem[] { Discount };
         IEnumerable<IPaymentItem> IOrder.Payments => Payments;

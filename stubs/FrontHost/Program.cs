@@ -106,9 +106,9 @@ namespace FrontHost
                     var order = Order(1);
                     var past = w.Contains("past");
                     var items = w.Skip(2).Where(x => x != "past").Select(int.Parse).ToList();
-                    var lines = order.Lines.Where(l => items.Count == 0 || items.Contains(l.Root + 1)).Sum(l => l.Line.ResultSum);
+                    var rootItems = items.Count == 0 ? null : items;
                     var type = order.Payments.FirstOrDefault()?.Type as PaymentType ?? front.Data.PaymentTypes.First();
-                    return front.DoCheque(order, true, new[] { (type.Name, lines) }, items.Count == 0 ? null : items, past);
+                    return front.DoCheque(order, true, new[] { (type.Name, order.LinesOf(rootItems).Sum(l => l.ResultSum)) }, rootItems, past);
                 case "pay-in": return register.DoPayIn(new PayInTask { Sum = Sum(w[1]) }, cashier, front.ViewManager);
                 case "pay-out": return register.DoPayOut(new PayOutTask { Sum = Sum(w[1]) }, cashier, front.ViewManager);
                 case "buttons": return front.Operations.Buttons.Select(b => b.ToString()).ToList();
