@@ -107,6 +107,8 @@ internal class DIContainer : IDisposable
         {
             if (disposing)
             {
+                // Stopping first runs the hosted services' StopAsync (GuestInfoButtons removes its buttons).
+                ServiceHost.StopAsync().GetAwaiter().GetResult();
                 // Dispose service provicers
                 ServiceHost.Dispose();
             }

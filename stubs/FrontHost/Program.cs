@@ -76,7 +76,7 @@ namespace FrontHost
             Order Order(int i) => front.OrderByNumber(int.Parse(w[i]));
             switch (w[0])
             {
-                case "help": return Help;
+                case "help": Console.WriteLine(Help); return null;
                 case "info": return register.GetDeviceInfo();
                 case "status": return register.GetCashRegisterStatus(new GetCashRegisterStatusTask());
                 case "params": return register.GetCashRegisterDriverParameters();

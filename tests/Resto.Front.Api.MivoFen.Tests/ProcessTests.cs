@@ -26,7 +26,8 @@ namespace Resto.Front.Api.MivoFen.Tests
         public void DisposingThePluginRemovesWhatItRegistered()
         {
             var folder = Path.Combine(Path.GetTempPath(), "front-process-" + Guid.NewGuid().ToString("N"));
-            var output = FrontFixture.RunFrontProcess(DataFile(folder, FrontFixture.FreePort()), "quit\n");
+            var output = FrontFixture.RunFrontProcess(DataFile(folder, FrontFixture.FreePort()), "set UseCustomGuestInfoWindow true\nbuttons\nquit\n");
+            Assert.Contains("Buyer", output);
             Assert.Contains("plug-in loaded; register 'VG eFiscal' Stopped", output);
             Assert.Contains("plug-in disposed; registered factories 0, cheque task processors 0, buttons 0", output);
         }
