@@ -61,6 +61,13 @@ namespace FrontHost
             return Plugin = (IFrontPlugin)Activator.CreateInstance(type);
         }
 
+        /// <summary>The front's unload: the register it created first, then the plug-in.</summary>
+        public void UnloadPlugin()
+        {
+            (Register as IDisposable)?.Dispose();
+            Plugin.Dispose();
+        }
+
         /// <summary>Creates the register from the factory's defaults with the data file's values, then Setup and Start.</summary>
         public ICashRegister CreateRegister()
         {

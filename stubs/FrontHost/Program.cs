@@ -43,8 +43,7 @@ namespace FrontHost
                 if (words.Length == 0) continue;
                 if (words[0] == "quit")
                 {
-                    (front.Register as IDisposable)?.Dispose();
-                    front.Plugin.Dispose();
+                    front.UnloadPlugin();
                     Console.WriteLine($"plug-in disposed; registered factories {front.Operations.CashRegisterFactories.Count}, " +
                                       $"cheque task processors {front.Operations.ChequeTaskProcessors.Count}, buttons {front.Operations.Buttons.Count}");
                     return 0;

@@ -138,8 +138,7 @@ namespace Resto.Front.Api.MivoFen.Tests
 
         public void Dispose()
         {
-            (Front.Register as IDisposable)?.Dispose();
-            Front.Plugin.Dispose();
+            Front.UnloadPlugin();
             _servers.ForEach(s => s.Dispose());
         }
 
