@@ -157,7 +157,7 @@ namespace Resto.Front.Api.MivoFen.VGFiscalRegister
         /// </summary>
         private void DoCopy((IViewManager ViewManager, IOrder Order, ICashRegisterInfo DeviceInfo) actionParams)
         {
-            int? chequeNumberToCopy = actionParams.Order.FiscalChequeNumbers.FirstOrDefault();
+            int? chequeNumberToCopy = actionParams.Order.FiscalChequeNumbers.Cast<int?>().FirstOrDefault();
             DoCopy(chequeNumberToCopy);
         }
         

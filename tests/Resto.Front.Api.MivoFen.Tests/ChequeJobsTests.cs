@@ -180,6 +180,8 @@ namespace Resto.Front.Api.MivoFen.Tests
             _f.Sale(2, ("Cash", 5m));
             var buyer = _f.Kept(Order(2)).Request.invoiceRequest.buyer;
             Assert.Equal(("03456789", "Marko Petrovic", "Njegoseva 1, Podgorica"), (buyer.IdNumber, buyer.Name, buyer.Address));
+            // The buyer window asks with only the order id: no buyer, no exception.
+            Assert.Null(DIContainer.Instance.GetService<IGuestInfoManager>().GetGuestInfo(Order(2).Id));
         }
     }
 }

@@ -2,7 +2,9 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
+using System.Threading.Tasks;
 using FrontHost;
 using Resto.Front.Api.Data.Device;
 using Resto.Front.Api.Data.Device.Tasks;
@@ -94,6 +96,7 @@ namespace Resto.Front.Api.MivoFen.Tests
         {
             var port = FrontFixture.FreePort();
             var pidFile = Path.Combine(_f.DataFolder, "fiscal.pid");
+            var appPidFile = Path.Combine(_f.DataFolder, "fiscal-app.pid");
             Environment.SetEnvironmentVariable("FISCAL_PORT", port.ToString());
             Environment.SetEnvironmentVariable("FISCAL_KEY", FrontFixture.ApiKey);
             Environment.SetEnvironmentVariable("FISCAL_PID", pidFile);
@@ -106,6 +109,16 @@ namespace Resto.Front.Api.MivoFen.Tests
                 _f.Register.Start();
                 Assert.Equal(State.Running, _f.Register.GetDeviceInfo().State);
 
+                // A start command that is the service app itself and keeps running: Start still returns.
+                var appPort = FrontFixture.FreePort();
+                var app = Path.Combine(_f.DataFolder, "fiscal-app.sh");
+                File.WriteAllText(app, $"#!/bin/sh\necho $$ > '{appPidFile}'\nexec mono '{typeof(FiscalService.FiscalServer).Assembly.Location}' --port {appPort} --key {FrontFixture.ApiKey}\n");
+                Process.Start("chmod", $"+x '{app}'").WaitForExit();
+                Front.ChangeSetting("BaseUrl", "http://127.0.0.1:" + appPort);
+                Front.ChangeSetting("VGStartPath", app);
+                Assert.True(Task.Run(() => _f.Register.Start()).Wait(TimeSpan.FromSeconds(60)));
+                Assert.Equal(State.Running, _f.Register.GetDeviceInfo().State);
+
                 // A start command that starts nothing: no status within the timeout.
                 Front.ChangeSetting("BaseUrl", "http://127.0.0.1:" + FrontFixture.FreePort());
                 Front.ChangeSetting("VGStartPath", "/bin/true");
@@ -115,8 +128,8 @@ namespace Resto.Front.Api.MivoFen.Tests
             }
             finally
             {
-                if (File.Exists(pidFile))
-                    Process.GetProcessById(int.Parse(File.ReadAllText(pidFile).Trim())).Kill();
+                foreach (var file in new[] { pidFile, appPidFile }.Where(File.Exists))
+                    Process.GetProcessById(int.Parse(File.ReadAllText(file).Trim())).Kill();
                 Front.ChangeSetting("AutorunVGApp", "false");
                 Front.ChangeSetting("VGStartTimeoutS", "20");
                 Front.ChangeSetting("BaseUrl", _f.Fiscal.Url);

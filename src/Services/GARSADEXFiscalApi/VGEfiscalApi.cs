@@ -66,13 +66,12 @@ namespace Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi
         }
         
         /// <summary>
-        /// Blocks until the started process exits, so the caller waits for the launch command
-        /// itself to finish before polling status.
+        /// Starts the command without waiting for it to exit, since it may be the long-running
+        /// service app itself; the caller then polls status.
         /// </summary>
         public void StartVgApp(string command)
         {
             var process = Process.Start(command);
-            process.WaitForExit();
             process.Close();
         }
 
@@ -174,7 +173,7 @@ namespace Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi
         private TResponse Send<TRequest, TResponse>(string path, HttpMethod method, TRequest request) where TResponse : class
         {
             PluginContext.Log.StartMethod();
-            var httpRequestMessage = new HttpRequestMessage(method, _baseUrl + path);
+            using var httpRequestMessage = new HttpRequestMessage(method, _baseUrl + path);
             
             if (request != null)
             {
@@ -184,7 +183,7 @@ namespace Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi
                 PluginContext.Log.DebugInfo("Request", request);
             }
             
-            var responseMessage = _httpClient.SendAsync(httpRequestMessage).Result;
+            using var responseMessage = _httpClient.SendAsync(httpRequestMessage).Result;
             var response = responseMessage.Content.ReadAsStringAsync().Result; 
             PluginContext.Log.DebugInfo("Response", response);
             

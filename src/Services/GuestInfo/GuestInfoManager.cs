@@ -81,6 +81,10 @@ class GuestInfoManager : IGuestInfoManager
     /// </summary>
     private GuestData FromAPI(ChequeTask task)
     {
+        // Called with only an order id there is no task to read the buyer from.
+        if (task is null)
+            return null;
+
         // Check whether the order has been paid by credit payment with a counteragent.
         var orderWithCounteragent = PluginContext.Operations.TryGetOrderById(task.OrderId)
                                                  ?.Payments.FirstOrDefault(p =>

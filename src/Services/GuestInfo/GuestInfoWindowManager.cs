@@ -20,8 +20,7 @@ namespace Resto.Front.Api.MivoFen.Services.GuestInfo
         
         public void ShowWindow(Guid orderId)
         {
-            // Called without a task, so the custom window setting must be on or reading from the
-            // order fails.
+            // Called without a task, so with the custom window setting off no buyer is shown.
             var existing = _guestInfoManager.GetGuestInfo(orderId);
 
             var (result, newData) = WindowStarter.StartWindow(() => new GuestInfoWindow(existing), w => (w.ViewModel.AcceptResult, w.ViewModel.ToGuestData()));
