@@ -1,22 +1,7 @@
-using Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi.DTO.Deposit;
-using Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi.DTO.System;
 using Resto.Front.Api.MivoFen.VGFiscalRegister.Factory;
 
 namespace Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi.StatusManager
 {
-    internal interface IPayInOutStatusCheck
-    {
-        /// <summary>
-        /// Inspects the result of a cash deposit or withdrawal.
-        /// </summary>
-        void CheckDepositStatus(PayInOutResult payInOutResult);
-    }
-
-    internal interface IStatusManager
-    {
-        Status GetStatus();
-    }
-
     internal interface IStatusManagerFactory
     {
         /// <summary>

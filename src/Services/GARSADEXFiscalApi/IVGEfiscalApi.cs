@@ -39,37 +39,3 @@ namespace Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi
         PayInOutResult Withdraw(PayInOutRequest request);
     }
 }
-
-namespace Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi.DTO.Articles
-{
-    /// <summary>
-    /// Filter comparison tokens sent verbatim in article search queries.
-    /// </summary>
-    internal static class Operators
-    {
-        public const string Equals = "==";
-        public const string NotEquals = "!=";   
-        public const string GreaterThan = ">";
-        public const string LessThan = "<";
-        public const string GreaterOrEqual = ">=";
-        public const string LessOrEqual = "<=";
-        public const string IsNull = "IS_NULL";
-        public const string IsNotNull = "IS_NOT_NULL";
-    }
-
-    internal static class FilterType
-    {
-        public const string Or = "OR";
-        public const string And = "AND";
-    }
-
-    /// <summary>
-    /// Sort direction is expressed as a prefix sign on the field name.
-    /// </summary>
-    internal static class Directions
-    {
-        public const string ASC = "+";
-        public const string DESC = "-";
-    }
-
-}

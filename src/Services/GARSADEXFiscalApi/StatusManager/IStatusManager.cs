@@ -1,0 +1,9 @@
+using Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi.DTO.System;
+
+namespace Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi.StatusManager
+{
+    internal interface IStatusManager
+    {
+        Status GetStatus();
+    }
+}
