@@ -109,7 +109,7 @@ internal class DIContainer : IDisposable
             {
                 // Stopping first runs the hosted services' StopAsync (GuestInfoButtons removes its buttons).
                 ServiceHost.StopAsync().GetAwaiter().GetResult();
-                // Dispose service provicers
+                // Dispose service providers
                 ServiceHost.Dispose();
             }
             disposedValue = true;

@@ -16,8 +16,8 @@ namespace Resto.Front.Api.MivoFen.Extensions
                 return;
             }
             
-            var base_exception = aggregateException.GetBaseException();
-            var exception = ExceptionDispatchInfo.Capture(base_exception);
+            var baseException = aggregateException.GetBaseException();
+            var exception = ExceptionDispatchInfo.Capture(baseException);
             VGEfiskalMain.MainSynchronizationContext.Post(ex => ((ExceptionDispatchInfo)ex).Throw(), exception);
         }
 

@@ -80,9 +80,9 @@ namespace Resto.Front.Api.MivoFen.Resources {
         /// <summary>
         ///   Ищет локализованную строку, похожую на Налоговая группа по умолчанию не поддерживается..
         /// </summary>
-        internal static string DefautTaxNotSupported {
+        internal static string DefaultTaxNotSupported {
             get {
-                return ResourceManager.GetString("DefautTaxNotSupported", resourceCulture);
+                return ResourceManager.GetString("DefaultTaxNotSupported", resourceCulture);
             }
         }
         

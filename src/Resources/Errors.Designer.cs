@@ -77,9 +77,9 @@ namespace Resto.Front.Api.MivoFen.Resources {
         /// <summary>
         ///   Looks up a localized string similar to  No setting for VAT-free sales to print a fiscal check. Change the payment type..
         /// </summary>
-        internal static string DefautTaxNotSupported {
+        internal static string DefaultTaxNotSupported {
             get {
-                return ResourceManager.GetString("DefautTaxNotSupported", resourceCulture);
+                return ResourceManager.GetString("DefaultTaxNotSupported", resourceCulture);
             }
         }
         

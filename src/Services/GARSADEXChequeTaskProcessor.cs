@@ -16,13 +16,13 @@ namespace Resto.Front.Api.MivoFen.Services
     {
         public bool IsPrimary => false;
 
-        private const string PastOrderIdKeyPfefix = "PastOrderId";
+        private const string PastOrderIdKeyPrefix = "PastOrderId";
 
         /// <summary>
         /// Builds "PastOrderId_" followed by the task Guid. Code that reads the value back must
         /// build the key the same way.
         /// </summary>
-        public static string GetPastOrderIdKey(Guid chequeTaskId) => $"{PastOrderIdKeyPfefix}_{chequeTaskId}";
+        public static string GetPastOrderIdKey(Guid chequeTaskId) => $"{PastOrderIdKeyPrefix}_{chequeTaskId}";
 
         public BeforeDoChequeActionResult BeforeDoChequeAction(ChequeTask chequeTask, ICashRegisterInfo device,
             CashRegisterChequeExtensions chequeExtensions, IViewManager viewManager)

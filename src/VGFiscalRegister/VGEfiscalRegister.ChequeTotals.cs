@@ -41,13 +41,13 @@ namespace Resto.Front.Api.MivoFen.VGFiscalRegister
             // diffCash is the change handed back. For example, a total of 100, card 30 and cash
             // 100 give a diff of 30 and a cash delta of 70.
             decimal diffCash = sumInCashWithoutChange - (chequeTask.ResultSum - sumCard);
-            decimal deltaCache = Math.Max(0, chequeTask.CashPayment - diffCash); // для правильной записи в БД VG
+            decimal deltaCash = Math.Max(0, chequeTask.CashPayment - diffCash); // для правильной записи в БД VG
             PluginLog.DebugInfo(PluginContext.Log, $"DB update:\n" +
                         $"Result sum : {chequeTask.ResultSum}\nCash: {sumInCashWithoutChange}\nCard: {sumCard}\nDiff: {diffCash}\n{tipsInfo})");
             PluginLog.FinishMethod(PluginContext.Log);
             
             // Income moves by the full result sum, while cash moves only by the part kept in cash.
-            return UpdateDBRegisterData(orderMultiplier * deltaCache, orderMultiplier * chequeTask.ResultSum);
+            return UpdateDBRegisterData(orderMultiplier * deltaCash, orderMultiplier * chequeTask.ResultSum);
         }
     }
 }

@@ -61,7 +61,7 @@ namespace Resto.Front.Api.MivoFen.VGFiscalRegister
 		/// Outside an open session nothing is stored and an empty state is returned. Operations
 		/// made then do not reach the local totals.
 		/// </summary>
-		private CacheRegisterState UpdateDBRegisterData(decimal deltaCache, decimal deltaTotal)
+		private CacheRegisterState UpdateDBRegisterData(decimal deltaCash, decimal deltaTotal)
 		{
 			if (SessionNumber == null)
 			{
@@ -69,7 +69,7 @@ namespace Resto.Front.Api.MivoFen.VGFiscalRegister
 			}
 			
 			using ICashRegisterDataManager dataManager = _cashRegisterDataManagerFactory.GetDataManager();
-			return dataManager.Update(SessionNumber.Value, deltaCache, deltaTotal);
+			return dataManager.Update(SessionNumber.Value, deltaCash, deltaTotal);
 		}
 	}
 }

@@ -100,10 +100,10 @@ namespace Resto.Front.Api.MivoFen.VGFiscalRegister
 					dataManager.LastSession:
 					dataManager.GetState(SessionNumber!.Value);
 				
-				var vgState = newSession ? state.Session + 1 : SessionNumber;
+				var sessionNumber = newSession ? state.Session + 1 : SessionNumber;
 				PluginLog.FinishMethod(PluginContext.Log);
 				// Cash is taken from the stored state even when income is forced to 0.
-				return new CashRegisterResult(state?.Cache, newSession ? 0 : state?.TotalIncome, vgState);
+				return new CashRegisterResult(state?.Cache, newSession ? 0 : state?.TotalIncome, sessionNumber);
 			}
 		}
 

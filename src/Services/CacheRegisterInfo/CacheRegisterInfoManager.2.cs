@@ -30,11 +30,11 @@ namespace Resto.Front.Api.MivoFen.Services.CacheRegisterInfo
             // A product whose tax category is not mapped on the register, including one with no
             // category, is rejected rather than taxed by default.
             if (tax?.TaxCategoryId == null)
-                throw new NotSupportedException(Errors.DefautTaxNotSupported);
+                throw new NotSupportedException(Errors.DefaultTaxNotSupported);
 
             // The register's tax id must also exist in the device's own tax list.
             var taxInfo = _crFactory.TaxItems.FirstOrDefault(t => t.TaxId == tax.TaxId)
-                ?? throw new NotSupportedException(Errors.DefautTaxNotSupported);
+                ?? throw new NotSupportedException(Errors.DefaultTaxNotSupported);
 
             return (taxInfo.TaxName, taxInfo.TaxPercent);
         }

@@ -29,12 +29,12 @@ namespace Resto.Front.Api.MivoFen.Services.CacheRegisterInfo
             // A product with no tax category is rejected even if a binding has a null category. A
             // missing binding is rejected the same way.
             if (tax is not { TaxCategoryId: not null })
-                throw new NotSupportedException(Errors.DefautTaxNotSupported);
+                throw new NotSupportedException(Errors.DefaultTaxNotSupported);
 
             // The binding must also name a tax item known to the device. Otherwise the same error
             // is thrown.
             var taxInfo = _crFactory.TaxItems.FirstOrDefault(t => t.TaxId == tax.TaxId) ??
-                          throw new NotSupportedException(Errors.DefautTaxNotSupported);
+                          throw new NotSupportedException(Errors.DefaultTaxNotSupported);
                           
             return (taxInfo.TaxName, taxInfo.TaxPercent);
         }

@@ -44,14 +44,14 @@ namespace Resto.Front.Api.MivoFen.Services.GuestInfo
             return Task.CompletedTask;
         }
 
-        private void OnSettingsChanged(VGSettings obj)
+        private void OnSettingsChanged(VGSettings newSettings)
         {
             // Every settings change first removes the old buttons, so turning the setting off
             // hides them and turning it on again never adds duplicates.
             _subscriptions.Clear();
 
             // A missing setting counts as off.
-            if (obj.UseCustomGuestInfoWindow?.Value ?? false)
+            if (newSettings.UseCustomGuestInfoWindow?.Value ?? false)
             {
                 AddSubscriptions();
             }

@@ -25,9 +25,9 @@ class GuestInfoManager : IGuestInfoManager
         factory.OnSettingsChanged += OnSettingsChanged;
     }
     
-    private void OnSettingsChanged(VGSettings obj)
+    private void OnSettingsChanged(VGSettings newSettings)
     {
-        _settings = obj;
+        _settings = newSettings;
     }
 
     public void AddOrUpdateGuestInfo(Guid orderId, GuestData data)

@@ -41,14 +41,14 @@ namespace Resto.Front.Api.MivoFen.Services.Print
         {
             _vgApi = vgApi;
 
-            var (item1, item2) = PluginContext.Operations.AddButtonToPaymentScreen(
+            var (buttonId, button) = PluginContext.Operations.AddButtonToPaymentScreen(
                 Language.BtnPrintInvoice,
                 IsInvoice,
                 true,
                 Callback);
             
-            _buttonId = item1;
-            _subscriptions.Add(item2);
+            _buttonId = buttonId;
+            _subscriptions.Add(button);
 
             // Each visit to the payment screen resets the toggle to slip, so a previous order's
             // choice never carries over.

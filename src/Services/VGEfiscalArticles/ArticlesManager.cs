@@ -46,18 +46,18 @@ namespace Resto.Front.Api.MivoFen.Services.VGEfiscalArticles
                 .GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly)
                 .Select(field => field.Name);
 
-            var (taxRate, taxType) = _taxService.GetTaxInfo(product);
+            var (taxLabel, taxRate) = _taxService.GetTaxInfo(product);
 
-            var articleRequest = new CreateArticleRequest(product, taxRate, taxType);
+            var articleRequest = new CreateArticleRequest(product, taxLabel, taxRate);
 
             return _vgApi.UpdateArticle(articleId, articleRequest, requestPropsAll);
         }
 
         private ArticleInfo CreateArticle(IProduct product)
         {
-            var (taxRate, taxType) = _taxService.GetTaxInfo(product);
+            var (taxLabel, taxRate) = _taxService.GetTaxInfo(product);
 
-            var articleRequest = new CreateArticleRequest(product, taxRate, taxType);
+            var articleRequest = new CreateArticleRequest(product, taxLabel, taxRate);
 
             var article = _vgApi.CreateArticle(articleRequest);
             return article;

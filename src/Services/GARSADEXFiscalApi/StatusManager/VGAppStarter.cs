@@ -51,7 +51,7 @@ namespace Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi.StatusManager
             return vgState;            
         }
 
-        private Status TryGetVgState(Action OnHttpRequestException = null)
+        private Status TryGetVgState(Action onHttpRequestException = null)
         {
             try
             {
@@ -59,7 +59,7 @@ namespace Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi.StatusManager
             }
             catch (Exception e) when (e.InnerException is HttpRequestException)
             {
-                OnHttpRequestException?.Invoke();
+                onHttpRequestException?.Invoke();
             }
 
             return null;
