@@ -85,7 +85,7 @@ namespace Resto.Front.Api.MivoFen.VGFiscalRegister
 			_subscriptions.Add(PluginContext.Operations.AddButtonToClosedOrderScreen(Language.BtnInvoiceCopyCaption, DoCopy));
 		}
 
-		private readonly System.Reactive.Disposables.CompositeDisposable _subscriptions = new System.Reactive.Disposables.CompositeDisposable();
+		private readonly CompositeDisposable _subscriptions = new CompositeDisposable();
 
 		public CashRegisterResult GetCashRegisterData()
 		{

@@ -59,7 +59,7 @@ namespace Resto.Front.Api.MivoFen.Services.ChequeRequestFactory
             // is only assigned when GetPayments runs.
             var invoicerequest = new Invoicerequest {
                 issuedBy = cashier.uuid,
-                invoiceType = "Invoice",
+                invoiceType = InvoiceTypes.Invoice,
                 items = GetItems(task),
                 payment = GetPayments(payments, task.IsRefund, out var invoiceKind),
                 invoiceKind = invoiceKind
@@ -82,7 +82,7 @@ namespace Resto.Front.Api.MivoFen.Services.ChequeRequestFactory
         {
             PluginLog.StartMethod(PluginContext.Log);
             var request = GetChequeRequest(refundTask);
-            request.invoiceRequest.invoiceType = "Corrective";
+            request.invoiceRequest.invoiceType = InvoiceTypes.Corrective;
             var externalDataResponse = externalData.Response;
             request.invoiceRequest.correctiveInvoice =
                 new CorrectiveInvoice(externalDataResponse.iic, externalDataResponse.issuedAt, "Corrective");

@@ -18,51 +18,51 @@ namespace Resto.Front.Api.MivoFen.Services.ChequeRequestFactory
             {
                 // Card is also of Cash kind here, so banknote and card payments can share one
                 // invoice.
-                Id = "0", Name = "BankNote", InvoiceKind = "Cash"
+                Id = "0", Name = "BankNote", InvoiceKind = InvoiceKinds.Cash
             },
             new GarsaDexPaymentType
             {
-                Id = "1", Name = "Card", InvoiceKind = "Cash"
+                Id = "1", Name = "Card", InvoiceKind = InvoiceKinds.Cash
             },
             new GarsaDexPaymentType
             {
-                Id = "2", Name = "BusinessCard", InvoiceKind = "NonCash"
+                Id = "2", Name = "BusinessCard", InvoiceKind = InvoiceKinds.NonCash
             },
             new GarsaDexPaymentType
             {
-                Id = "3.1", Name = "AdvanceCash", InvoiceKind = "Cash", VgName = "Advance"
+                Id = "3.1", Name = "AdvanceCash", InvoiceKind = InvoiceKinds.Cash, VgName = "Advance"
             },
             new GarsaDexPaymentType
             {
-                Id = "3.2", Name = "AdvanceNonCash", InvoiceKind = "NonCash", VgName = "Advance"
+                Id = "3.2", Name = "AdvanceNonCash", InvoiceKind = InvoiceKinds.NonCash, VgName = "Advance"
             },
             new GarsaDexPaymentType
             {
-                Id = "4", Name = "Factoring", InvoiceKind = "NonCash"
+                Id = "4", Name = "Factoring", InvoiceKind = InvoiceKinds.NonCash
             },
             new GarsaDexPaymentType
             {
-                Id = "5", Name = "SVoucher", InvoiceKind = "NonCash"
+                Id = "5", Name = "SVoucher", InvoiceKind = InvoiceKinds.NonCash
             },
             new GarsaDexPaymentType
             {
-                Id = "6", Name = "Account", InvoiceKind = "NonCash"
+                Id = "6", Name = "Account", InvoiceKind = InvoiceKinds.NonCash
             },
             new GarsaDexPaymentType
             {
-                Id = "7", Name = "Order", InvoiceKind = "Cash"
+                Id = "7", Name = "Order", InvoiceKind = InvoiceKinds.Cash
             },
             new GarsaDexPaymentType
             {
-                Id = "8", Name = "OtherCash", InvoiceKind = "Cash"
+                Id = "8", Name = "OtherCash", InvoiceKind = InvoiceKinds.Cash
             },
             new GarsaDexPaymentType
             {
-                Id = "9", Name = "Company", InvoiceKind = "NonCash"
+                Id = "9", Name = "Company", InvoiceKind = InvoiceKinds.NonCash
             },
             new GarsaDexPaymentType
             {
-                Id = "10", Name = "Other", InvoiceKind = "NonCash"
+                Id = "10", Name = "Other", InvoiceKind = InvoiceKinds.NonCash
             }
         };
     }

@@ -4,6 +4,7 @@ using Resto.Front.Api.Data.Device.Tasks;
 using Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi.DTO.Invoice;
 using Resto.Front.Api.MivoFen.VGFiscalRegister.Factory;
 using Resto.Front.Api.MivoFen.Extensions;
+using Resto.Front.Api.MivoFen.Services.ChequeRequestFactory;
 using Resto.Front.Api.Data.Payments;
 using System.Linq;
 
@@ -109,7 +110,7 @@ class GuestInfoManager : IGuestInfoManager
         {
             Buyer = new Buyer
             {
-                IdType = "Tin",
+                IdType = ByerIdTypes.Tin,
                 IdNumber = task.CustomerDetailsInfo.Code,
                 Name = task.CustomerDetailsInfo.Name,
                 Address = task.CustomerDetailsInfo.Address
@@ -130,7 +131,7 @@ class GuestInfoManager : IGuestInfoManager
         {
             Buyer = new Buyer
             {
-                IdType = "Tin",
+                IdType = ByerIdTypes.Tin,
                 IdNumber = counterAgent.TaxpayerId,
                 Name = counterAgent.Name
             }

@@ -59,8 +59,7 @@ namespace Resto.Front.Api.MivoFen.Services.VGEfiscalArticles
 
             var articleRequest = new CreateArticleRequest(product, taxLabel, taxRate);
 
-            var article = _vgApi.CreateArticle(articleRequest);
-            return article;
+            return _vgApi.CreateArticle(articleRequest);
         }
 
         private ArticleInfo GetByGtin(string gtin)
@@ -69,18 +68,18 @@ namespace Resto.Front.Api.MivoFen.Services.VGEfiscalArticles
             {
                 filter = new Filter
                 {
-                    type = "AND",
+                    type = FilterType.And,
                     conditions = new[]
                     {
                         new Condition
                         {
                             property = "gtin",
-                            op = "==",
+                            op = Operators.Equals,
                             value = gtin,
                         },
                     },
                 },
-                order = new[] {new ArticleSearchOrder { direction = "+", property = "articleId"}},
+                order = new[] {new ArticleSearchOrder { direction = Directions.ASC, property = "articleId"}},
                 limit = 1
             };
 

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Resto.Front.Api.MivoFen.Resources;
 using Resto.Front.Api.MivoFen.Services;
+using Resto.Front.Api.MivoFen.Services.ChequeRequestFactory;
 using Resto.Front.Api.MivoFen.Services.GuestInfo;
 using Resto.Front.Api.MivoFen.Services.GARSADEXFiscalApi.DTO.Invoice;
 
@@ -34,12 +35,12 @@ namespace Resto.Front.Api.MivoFen.UI.GuestInfoWindow
         {
             IdTypes = new List<IdTypeItem>
             {
-                new IdTypeItem("Tin", Language.IdTypeTin),
-                new IdTypeItem("Id", Language.IdTypeId),
-                new IdTypeItem("Pass", Language.IdTypePass),
-                new IdTypeItem("VAT", Language.IdTypeVat),
-                new IdTypeItem("Tax", Language.IdTypeTax),
-                new IdTypeItem("Soc", Language.IdTypeSoc)
+                new IdTypeItem(ByerIdTypes.Tin, Language.IdTypeTin),
+                new IdTypeItem(ByerIdTypes.Id, Language.IdTypeId),
+                new IdTypeItem(ByerIdTypes.Pass, Language.IdTypePass),
+                new IdTypeItem(ByerIdTypes.VAT, Language.IdTypeVat),
+                new IdTypeItem(ByerIdTypes.Tax, Language.IdTypeTax),
+                new IdTypeItem(ByerIdTypes.Soc, Language.IdTypeSoc)
             };
 
             if (existing != null)

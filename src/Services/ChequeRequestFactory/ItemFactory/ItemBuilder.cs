@@ -69,7 +69,7 @@ namespace Resto.Front.Api.MivoFen.Services.ChequeRequestFactory.ItemFactory
             {
                 var sign = nonRounding[0].amount > 0m ? 1 : -1;
                 var amount = discounts.Where(a => Math.Sign(a.amount) == sign).Sum(a => a.amount);
-                return ((decimal)sign * percentage, amount);
+                return (sign * percentage, amount);
             }
 
             // Otherwise only positive amounts count, and the percentage is derived from fullSum:
