@@ -25,8 +25,7 @@ namespace Resto.Front.Api.MivoFen.VGFiscalRegister
             // Donations are read only for sales and only feed the log line.
             if (!chequeTask.IsRefund)
             {
-                var orderId = chequeTask.OrderId;
-                var order = PluginContext.Operations.GetOrderById(orderId);
+                var order = PluginContext.Operations.GetOrderById(chequeTask.OrderId);
                 decimal donationsSum = order.Donations.Sum(d => d.Sum);
                 decimal noTipsSum = order.Donations
                     .Where(d => d.Type.Kind == Data.Payments.PaymentTypeKind.Cash)

@@ -66,8 +66,7 @@ namespace Resto.Front.Api.MivoFen.VGFiscalRegister
 
             // A refund needs the original order, because its id is the key to the stored sale.
             var order = TryGetOrder(chequeTask);
-            string orderIdString = order.Id.ToString();
-            PluginLog.DebugInfo(PluginContext.Log, $"Refund for order #{order.Number} - {orderIdString}");
+            PluginLog.DebugInfo(PluginContext.Log, $"Refund for order #{order.Number} - {order.Id}");
             var externalData = GetExternalData(order.Id);
             ChequeResponse response;
             // The refund counts as full only when its sum equals the order total. A full refund
