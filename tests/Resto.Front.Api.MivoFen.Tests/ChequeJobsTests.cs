@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Resto.Front.Api.MivoFen.Tests
 {
-    /// <summary>Jobs 5-7 and 12-15: cheques, refunds, the cheque task processor and the front buttons.</summary>
+    /// <summary>Cheques, refunds, the cheque task processor and the front buttons.</summary>
     [Collection("front")]
     public class ChequeJobsTests
     {

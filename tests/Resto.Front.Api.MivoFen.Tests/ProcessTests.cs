@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Resto.Front.Api.MivoFen.Tests
 {
-    /// <summary>Jobs 1 and 16 across processes: the front program started as a user starts it.</summary>
+    /// <summary>Plug-in start and stop and the local database across processes: the front program started as a user starts it.</summary>
     public class ProcessTests
     {
         private static string DataFile(string folder, int port)

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Resto.Front.Api.MivoFen.Tests
 {
-    /// <summary>Jobs 1-4, 8-11 and 17: the plug-in's start, the register's lifecycle and its cash operations.</summary>
+    /// <summary>The plug-in's start, the register's lifecycle and its cash operations.</summary>
     [Collection("front")]
     public class RegisterJobsTests
     {
